@@ -24,8 +24,8 @@ namespace UpdateExe
                     Thread.Sleep(50);
                     // args[2] is the running application's process id; GetProcessById throws
                     // ArgumentException once that process has exited, which ends the wait loop.
-                    process = Process.GetProcessById(int.Parse(args[2]));
-                    Console.WriteLine(process.ProcessName.ToString());
+                    using (process = Process.GetProcessById(int.Parse(args[2])))
+                        Console.WriteLine(process.ProcessName.ToString());
                 }
                 catch (ArgumentException)
                 {
@@ -41,6 +41,7 @@ namespace UpdateExe
                 // named with the current tick count, so repeated updates never collide on a backup
                 // name.
                 File.Replace(args[0], args[1], args[1] + DateTime.Now.Ticks, true);
+                val = true;
             }
             catch (Exception ex)
             {
@@ -50,7 +51,7 @@ namespace UpdateExe
             finally
             {
                 //run updated file
-                Process.Start(args[1], "updated");
+                Process.Start(args[1], val ? "updated" : "");
             }
         }
     }

@@ -30,9 +30,9 @@ public class UpdaterTests
 
         string Ran() => File.Exists(ran) ? File.ReadAllText(ran) : "";
         for (var i = 0; i < 50 && !Ran().EndsWith('\n'); i++) Thread.Sleep(100);
-        var kept = newFileExists ? "new" : "old";
-        Assert.Equal($"{kept} updated\n", Ran());
-        Assert.Contains($"echo {kept}", File.ReadAllText(oldFile));
+        var kept = newFileExists ? "new updated" : "old";
+        Assert.Equal($"{kept}\n", Ran());
+        Assert.Contains($"echo {kept[..3]}", File.ReadAllText(oldFile));
         var backups = Directory.GetFiles(dir, "old*").Except(new[] { oldFile });
         if (newFileExists) Assert.Contains("echo old", File.ReadAllText(Assert.Single(backups)));
         else Assert.Empty(backups);
