@@ -25,7 +25,7 @@ namespace UpdateExe
                     // args[2] is the running application's process id; GetProcessById throws
                     // ArgumentException once that process has exited, which ends the wait loop.
                     using (process = Process.GetProcessById(int.Parse(args[2])))
-                        Console.WriteLine(process.ProcessName.ToString());
+                        Console.WriteLine(process.ProcessName);
                 }
                 catch (ArgumentException)
                 {
